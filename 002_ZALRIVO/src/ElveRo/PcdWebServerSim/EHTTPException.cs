@@ -1,0 +1,22 @@
+using System;
+
+namespace ElveRo.PcdWebServerSim
+{
+    public class EHTTPException : EResponseException
+    {
+        public EHTTPException(string iResponse)
+            : base(iResponse)
+        {
+        }
+
+        public EHTTPException(string iMessage, Exception iInner)
+            : base(iMessage, iInner)
+        {
+        }
+
+        public EHTTPException(string iResponse, params object[] iArgs)
+            : base(iResponse, iArgs)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ElveRo.PcdWebServerSim
+{
+    public abstract class PDP
+    {
+        public abstract void
+        Create(string iPDP);
+    }
+}

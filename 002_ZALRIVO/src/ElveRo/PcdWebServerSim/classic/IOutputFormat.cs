@@ -1,0 +1,19 @@
+#region Using Directives
+
+using System;
+
+#endregion
+
+namespace ElveRo.PcdWebServerSim.classic
+{
+  public interface IOutputFormat
+  {
+    UInt32    FieldWith       { get; }
+    UInt32    DecimalPlaces   { get; }
+    EFormatBase FormatBase      { get; }
+    EFillUpWith   FillUpWith      { get; }
+
+    string Format(ITextTagValue iTagValue);
+    bool Parse(IParserContext iParserContext);
+  }
+}

@@ -1,0 +1,14 @@
+#region Using Directives
+
+#endregion
+
+namespace ElveRo.PcdWebServerSim.classic
+{
+  public interface ITextTagValue
+  {
+    string GetValue(IParserContext iParserContext);
+    ITextTag TextTag { get; }
+    object RawValue { get; }
+
+  }
+}

@@ -1,0 +1,4 @@
+namespace ZALRIVO.CS.PcdWebServerSim
+{
+  public delegate void DOnStationChanged(Station iStation);
+}

@@ -1,0 +1,16 @@
+namespace ZALRIVO.CS.PcdWebServerSim
+{
+  public enum EDataImportState
+  {
+    EstablishingConnection,
+    ReadRegisters,
+    ReadTCs,
+    ReadFlags,
+    ReadIOs,
+    ReadDBsTexts,
+    ClosingConnection,
+    Finished,
+    Aborted,
+    Failed
+  }
+}

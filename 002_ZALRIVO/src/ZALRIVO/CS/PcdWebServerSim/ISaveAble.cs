@@ -1,0 +1,7 @@
+namespace ZALRIVO.CS.PcdWebServerSim
+{
+    public interface ISaveAble
+    {
+        void Save();
+    }
+}

@@ -1,0 +1,23 @@
+namespace ZALRIVO.CS.PcdWebServerSim.classic {
+
+    public enum EFormatBase {
+        Decimal,
+        Octal,
+        Hexadecimal,
+        Binary,
+    }
+    public enum EFillUpWith {
+        Spaces,
+        Zeros,
+    }
+    public interface IOutputFormat {
+        uint FieldWith { get; }
+        uint DecimalPlaces { get; }
+        EFormatBase FormatBase { get; }
+        EFillUpWith FillUpWith { get; }
+
+        string Format(ITextTagValue iTagValue);
+
+        bool Parse(IParserContext iParserContext);
+    }
+}
