@@ -2,14 +2,13 @@ using System;
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Threading;
-using ElveRo.CALLAREL.Core.Configuration;
-using ElveRo.CALLAREL.Core.Interfaces.Access;
-using ElveRo.CALLAREL.Core.Interfaces.Configuration;
-using ElveRo.CALLAREL.Core.Interfaces.Logging;
-using ElveRo.CALLAREL.Core.Interfaces.Component;
-using ElveRo.CALLAREL.Core.Interfaces.Loader;
+using ZALRIVO.CS.Core.Configuration;
+using ZALRIVO.CS.Core.Interfaces.Configuration;
+using ZALRIVO.CS.Core.Interfaces.Logger;
+using ZALRIVO.CS.Core.Interfaces.Component;
+using ZALRIVO.CS.Core.Interfaces.Loader;
 using System.Runtime.CompilerServices;
-using ILogger = ElveRo.CALLAREL.Core.Interfaces.Logging.ILogger;
+using ILogger = ZALRIVO.CS.Core.Interfaces.Logger.ILogger;
 using System.Diagnostics.CodeAnalysis;
 
 namespace ElveRo.CALLAREL.ExternalCore.Loader {

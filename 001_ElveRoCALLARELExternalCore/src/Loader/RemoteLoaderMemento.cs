@@ -1,11 +1,11 @@
 using System;
 using System.Xml;
 using System.IO;
-using ElveRo.CALLAREL.Core.Interfaces.Configuration;
-using ElveRo.CALLAREL.Core.Interfaces.Loader;
-using ElveRo.CALLAREL.Core.Interfaces.Logging;
+using ZALRIVO.CS.Core.Interfaces.Configuration;
+using ZALRIVO.CS.Core.Interfaces.Loader;
+using ZALRIVO.CS.Core.Interfaces.Logger;
 using Microsoft.Win32;
-using ElveRo.CALLAREL.Core.Util;
+using ZALRIVO.CS.Core.Util;
 
 namespace ElveRo.CALLAREL.ExternalCore.Loader {
     public class RemoteLoaderMemento : IMemento {
@@ -182,7 +182,7 @@ namespace ElveRo.CALLAREL.ExternalCore.Loader {
             }
             // Look for a file that is named like a core in this directory and use that
             foreach (string file in DEFAULT_CORE_FILES) {
-                string aPath = ElveRo.CALLAREL.Core.Util.Environment.AppPath;
+                string aPath = ZALRIVO.CS.Core.Util.Environment.AppPath;
                 string path = Path.Combine(aPath, file);
                 if (File.Exists(path)) {
                     return path;

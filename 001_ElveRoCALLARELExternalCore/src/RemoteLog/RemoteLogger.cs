@@ -2,10 +2,10 @@ using System;
 using System.Net.Sockets;
 using System.Net;
 using System.Text;
-using ElveRo.CALLAREL.Core.Configuration;
-using ElveRo.CALLAREL.Core.Interfaces.Component;
-using ElveRo.CALLAREL.Core.Interfaces.Logging;
-using ElveRo.CALLAREL.Core.Interfaces.Loader;
+using ZALRIVO.CS.Core.Configuration;
+using ZALRIVO.CS.Core.Interfaces.Component;
+using ZALRIVO.CS.Core.Interfaces.Logger;
+using ZALRIVO.CS.Core.Interfaces.Loader;
 using ElveRo.CALLAREL.ExternalCore.RemoteLog;
 using System.Diagnostics.CodeAnalysis;
 

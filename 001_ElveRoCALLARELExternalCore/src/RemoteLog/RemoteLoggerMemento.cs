@@ -1,7 +1,7 @@
 using System.Xml;
-using ElveRo.CALLAREL.Core.Interfaces.Configuration;
-using ElveRo.CALLAREL.Core.Interfaces.Loader;
-using ElveRo.CALLAREL.Core.Interfaces.Logging;
+using ZALRIVO.CS.Core.Interfaces.Configuration;
+using ZALRIVO.CS.Core.Interfaces.Loader;
+using ZALRIVO.CS.Core.Interfaces.Logger;
 
 namespace ElveRo.CALLAREL.ExternalCore.RemoteLog {
     public class RemoteLoggerMemento : IMemento {
@@ -9,12 +9,12 @@ namespace ElveRo.CALLAREL.ExternalCore.RemoteLog {
         private const string DEFAULT_HOST = "127.0.0.1";
         private ILoader loader;
         private ILogSource src;
-        private ElveRo.CALLAREL.Core.Interfaces.Component.IComponent comp;
+        private ZALRIVO.CS.Core.Interfaces.Component.IComponent comp;
 
         private int port = DEFAULT_PORT;
         private string host = DEFAULT_HOST;
 
-        public RemoteLoggerMemento(ILoader loader, ILogSource src, ElveRo.CALLAREL.Core.Interfaces.Component.IComponent saveAs) {
+        public RemoteLoggerMemento(ILoader loader, ILogSource src, ZALRIVO.CS.Core.Interfaces.Component.IComponent saveAs) {
             this.loader = loader;
             this.src = src;
             this.comp = saveAs;

@@ -4,7 +4,6 @@ using ZALRIVO.CS.Core.Interfaces.Loader;
 using ZALRIVO.CS.Core.Interfaces.WebServer;
 
 namespace ZALRIVO.CS.PcdWebServerSim {
-    public delegate void DOnStationChanged(IStation iStation);
 
     #region IStation
     public interface IStation {

@@ -7,7 +7,6 @@ using ZALRIVO.CS.SBUtils;
 
 namespace ZALRIVO.CS.PcdWebServerSim
 {
-  public delegate void DOnStationChanged(IStation iStation);
 
   public abstract class Station : IStation
   {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using ZALRIVO.CS.SBUtils;
 using ZALRIVO.CS.Core.Interfaces.Logger;
-using ZALRIVO.CS.Core.Exceptions;
 
 namespace ZALRIVO.CS.PcdWebServerSim
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZALRIVO.CS.Core.Interfaces.Memory;
-using ZALRIVO.CS.Core.Utils;
 using System.Globalization;
 using System.IO;
 

@@ -1,5 +1,4 @@
 using System;
-using ZALRIVO.CS.Core.Interfaces.WebApp;
 using ZALRIVO.CS.Core.Interfaces.WebServer;
 namespace ZALRIVO.CS.PcdWebServerSim 
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ZALRIVO.CS.Core.Exceptions;
 using ZALRIVO.CS.Core.Interfaces.Logger;
 
 namespace ZALRIVO.CS.PcdWebServerSim.classic
