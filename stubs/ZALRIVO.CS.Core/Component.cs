@@ -18,19 +18,14 @@ namespace ZALRIVO.CS.Core.Interfaces.Component
     public abstract class AComponent : IComponent
     {
         private string m_ID;
-        private string m_Name;
-        private int m_Prio;
-        private bool m_StartByDefault;
-        private bool m_Disablable;
         private bool m_IsRunning;
 
+        /// <summary>
+        /// the stand-in keeps the ID only: name, priority and the start flags serve the core's component management
+        /// </summary>
         protected AComponent(string iID, string iName, int iPrio, bool iStartByDefault, bool iDisablable)
         {
             m_ID = iID;
-            m_Name = iName;
-            m_Prio = iPrio;
-            m_StartByDefault = iStartByDefault;
-            m_Disablable = iDisablable;
         }
 
         public string ID

@@ -34,7 +34,7 @@ namespace ZALRIVO.CS.Core.Configuration
         {
         }
 
-        public string FilePath
+        private string FilePath
         {
             get { return Path.Combine(ZALRIVO.CS.Core.Util.Environment.AppPath, cFileName); }
         }
