@@ -114,9 +114,22 @@ namespace Tests
                 Assert.Equal("6", lCore.Get("/saved/cgi-bin/readVal.exe?PDP,,R1"));
 
                 string lAdded = AddClassic(lCore, "plc2");
+                lCore.Loader.Stop();
                 string lSaved = File.ReadAllText(RunningCore.ConfigurationPath);
                 Assert.Contains("DIRECTORY=\"" + lAdded + "\" NAME=\"plc2\" TYPE=\"CLASSIC\"", lSaved);
                 Assert.Contains("NAME=\"saved\"", lSaved);
+
+                CoreLoader lRestarted = new CoreLoader(lCore.Port);
+                lRestarted.Start(lRestarted);
+                try
+                {
+                    Assert.Equal("NumberOfStations=2\nsaved||CLASSIC|1|" + lDir + "\nplc2||CLASSIC|1|" + lAdded + "\n", lCore.Setup("GetStations"));
+                    Assert.Equal("2", lCore.Get("/plc2/cgi-bin/readVal.exe?PDP,,R1"));
+                }
+                finally
+                {
+                    lRestarted.Stop();
+                }
             }
             Directory.Delete(lDir, true);
         }

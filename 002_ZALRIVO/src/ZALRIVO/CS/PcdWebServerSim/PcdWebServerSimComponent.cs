@@ -35,8 +35,8 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
         protected override void DoStop()
         {
+            // the stations stay in the configuration, to be loaded at the next start
             m_WebServer.RemoveContentProvider(m_StationManager);
-            m_StationManager.Stop();
         }
 
         public string ShortLogName
