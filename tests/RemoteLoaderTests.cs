@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using ElveRo.CALLAREL.ExternalCore.Loader;
 using ElveRo.CALLAREL.ExternalCore.RemoteLog;
 using Xunit;
@@ -28,9 +29,9 @@ namespace Tests
         /// <summary>
         /// a loader whose Start gave up: nothing answers on its command port
         /// </summary>
-        private static RemoteLoader FailedStart(string iLoggerSettings)
+        private static RemoteLoader FailedStart(string iLoggerSettings, int iCommandPort = 0)
         {
-            WriteConfiguration("startCore=\"False\" cmdListenerPort=\"" + RunningCore.FreePort() + "\" coreStartUpTimeout=\"300\" coreCommandTimeout=\"100\"", iLoggerSettings);
+            WriteConfiguration("startCore=\"False\" cmdListenerPort=\"" + (iCommandPort == 0 ? RunningCore.FreePort() : iCommandPort) + "\" coreStartUpTimeout=\"300\" coreCommandTimeout=\"100\"", iLoggerSettings);
             RemoteLoader lLoader = new RemoteLoader(new string[0]);
             Exception lError = Assert.ThrowsAny<Exception>(() => lLoader.Start());
             Assert.Equal("Core did not response withing 300ms giving up.", lError.Message);
@@ -96,6 +97,18 @@ namespace Tests
         public void Loader_GivesUpWhenTheCoreDoesNotAnswer()
         {
             FailedStart("port=\"1800\"");
+
+            // a core that takes the connection and never replies
+            TcpListener lSilentCore = new TcpListener(IPAddress.Loopback, 0);
+            lSilentCore.Start();
+            try
+            {
+                Assert.True(Task.Run(() => FailedStart("", ((IPEndPoint)lSilentCore.LocalEndpoint).Port)).Wait(10000));
+            }
+            finally
+            {
+                lSilentCore.Stop();
+            }
         }
 
         [Fact]

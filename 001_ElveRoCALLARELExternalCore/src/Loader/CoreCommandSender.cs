@@ -39,6 +39,7 @@ namespace ElveRo.CALLAREL.ExternalCore.Loader {
 
                 }
                 netStream = client.GetStream();
+                netStream.ReadTimeout = timeout;
 
 
                 byte[] bytes = Encoding.ASCII.GetBytes(req + TERM_STRING);

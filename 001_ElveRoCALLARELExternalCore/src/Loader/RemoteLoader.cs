@@ -208,7 +208,7 @@ namespace ElveRo.CALLAREL.ExternalCore.Loader {
 
                 try {
                     Logger.Log(this, LogMessageType.Info, "Starting core '{0}' with args '{1}'", settings.CorePath, settings.CoreArgs);
-                    Process.Start(settings.CorePath, settings.CoreArgs);
+                    Process.Start(settings.CorePath, settings.CoreArgs)?.Dispose();
                 } catch (Exception e) {
                     Logger.Log(this, LogMessageType.Warning, "Could not start CALLAREL core: " + e.Message);
                 }

@@ -99,7 +99,7 @@ namespace ElveRo.CALLAREL.ExternalCore.Loader {
                 port = (XmlAttribute)root.Attributes.GetNamedItem("cmdListenerPort");
                 if (port != null) {
                     int val = int.Parse(port.Value);
-                    if (val < 0 || val > 65536) {
+                    if (val < 0 || val > 65535) {
                         loader.Logger.Log(logSrc, LogMessageType.Warning, "Restoring settings: Found invalid command listener port value ({0}). Using default.", val);
                     } else {
                         commandPort = val;
