@@ -16,6 +16,7 @@ namespace Tests
         [InlineData("PDP,,X7,A", PdpClassic.EArea.Texts, 0u, 7u, 0u, PdpClassic.EFormat.Text)]
         [InlineData("PDP,,TEXT0002,I", PdpClassic.EArea.Texts, 0u, 2u, 0u, PdpClassic.EFormat.InterpretedText)]
         [InlineData("PDP,,STATUS,S", PdpClassic.EArea.Status, 0u, 0u, 0u, PdpClassic.EFormat.Text)]
+        [InlineData("PDP,,R5/10,K", PdpClassic.EArea.Registers, 5u, 0u, 10u, PdpClassic.EFormat.InterpretedTime)]
         public void Create_ReadsAreaAddressCountAndFormat(string iTag, PdpClassic.EArea iArea, uint iOffset, uint iDB, uint iCount, PdpClassic.EFormat iFormat)
         {
             PdpClassic lPdp = new PdpClassic();
@@ -85,15 +86,28 @@ namespace Tests
         }
 
         [Fact]
-        public void Value_TimeIsParsedToMicrosecondsAndPrintedFromMilliseconds()
+        public void Value_TimeIsParsedToMicrosecondsAndPrintedBack()
         {
             PdpClassic lTimer = new PdpClassic(PdpClassic.EArea.Timers, 0, 0, 1, PdpClassic.EFormat.Time);
             PdpValueClassic lValue = new PdpValueClassic();
             lValue.Create(lTimer, "1h2m3s4ms");
 
             Assert.Equal((3723000u + 4u) * 1000u, (uint)lValue.Value);
-            Assert.Equal("1h2m3s", new PdpValueClassic(lTimer, 3723000u).ToString());
+            Assert.Equal("1h2m3s", lValue.ToString());
             Assert.Throws<EResponseException>(() => lValue.Create(lTimer, "5x"));
+            // more than a uint of microseconds
+            Assert.Throws<EResponseException>(() => lValue.Create(lTimer, "2h"));
+        }
+
+        [Theory]
+        [InlineData(2024, 2, 15)]
+        [InlineData(2024, 3, 1)]
+        public void DateEx_GivesTheIsoWeekAndTheWeekdayOfTheTextTags(int iYear, int iMonth, int iDay)
+        {
+            DateTime lDate = new DateTime(iYear, iMonth, iDay);
+
+            Assert.Equal(System.Globalization.ISOWeek.GetWeekOfYear(lDate), DateEx.ISOWeekNumber(lDate));
+            Assert.Equal(((int)lDate.DayOfWeek + 6) % 7 + 1, DateEx.WeekDay(lDate));
         }
 
         [Theory]

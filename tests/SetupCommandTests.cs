@@ -82,6 +82,13 @@ namespace Tests
                 Assert.Equal("Command SetStationState:1|Command SetStationState:invalid setup parameter: state=2", lCore.Setup("SetStationState?station=plc1&state=2"));
                 Assert.Equal("0|Station state successful changed", lCore.Setup("SetStationState?station=plc1&state=1"));
                 Assert.Equal("33", lCore.Get("/plc1/cgi-bin/readVal.exe?PDP,,R2"));
+
+                // another directory, named without a trailing separator
+                Directory.CreateDirectory(lCore.Dir + "other");
+                File.WriteAllBytes(Path.Combine(lCore.Dir, "other", "R00001"), StationCommandTests.BigEndian(1, 2, 44));
+                Assert.Equal("0|Station state successful changed", lCore.Setup("SetStationState?station=plc1&state=0"));
+                Assert.Equal("0|Station state successful changed", lCore.Setup("SetStationState?station=plc1&state=1&datadir=" + lCore.Dir + "other"));
+                Assert.Equal("44", lCore.Get("/plc1/cgi-bin/readVal.exe?PDP,,R2"));
             }
         }
 
@@ -106,11 +113,14 @@ namespace Tests
             string lDir = Directory.CreateTempSubdirectory("pcdsim").FullName + Path.DirectorySeparatorChar;
             File.WriteAllBytes(lDir + "R00001", StationCommandTests.BigEndian(5, 6));
             string lConfiguration = "<configuration><component id=\"ZALRIVO.CS.PcdWebServerSim\"><pcdwebserversim_drv_settings>"
-                + "<stationlist><pcd ACTIVE=\"True\" DIRECTORY=\"" + lDir + "\" NAME=\"Saved\" TYPE=\"classic\" /></stationlist>"
+                + "<stationlist><pcd ACTIVE=\"True\" DIRECTORY=\"" + lDir + "\" NAME=\"Saved\" TYPE=\"classic\" />"
+                // a station without a directory takes the current one
+                + "<pcd ACTIVE=\"False\" DIRECTORY=\"\" NAME=\"here\" TYPE=\"classic\" /></stationlist>"
                 + "</pcdwebserversim_drv_settings></component></configuration>";
+            string lHere = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
             using (RunningCore lCore = new RunningCore(lConfiguration))
             {
-                Assert.Equal("NumberOfStations=1\nsaved||CLASSIC|1|" + lDir + "\n", lCore.Setup("GetStations"));
+                Assert.Equal("NumberOfStations=2\nsaved||CLASSIC|1|" + lDir + "\nhere||CLASSIC|0|" + lHere + "\n", lCore.Setup("GetStations"));
                 Assert.Equal("6", lCore.Get("/saved/cgi-bin/readVal.exe?PDP,,R1"));
 
                 string lAdded = AddClassic(lCore, "plc2");
@@ -123,7 +133,7 @@ namespace Tests
                 lRestarted.Start(lRestarted);
                 try
                 {
-                    Assert.Equal("NumberOfStations=2\nsaved||CLASSIC|1|" + lDir + "\nplc2||CLASSIC|1|" + lAdded + "\n", lCore.Setup("GetStations"));
+                    Assert.Equal("NumberOfStations=3\nsaved||CLASSIC|1|" + lDir + "\nhere||CLASSIC|0|" + lHere + "\nplc2||CLASSIC|1|" + lAdded + "\n", lCore.Setup("GetStations"));
                     Assert.Equal("2", lCore.Get("/plc2/cgi-bin/readVal.exe?PDP,,R1"));
                 }
                 finally

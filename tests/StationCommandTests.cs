@@ -23,11 +23,13 @@ namespace Tests
             File.WriteAllBytes(m_Classic + "F0001", new byte[] { 0x02, 0x00 });
             File.WriteAllBytes(m_Classic + "DB3", BigEndian(11, -22));
             File.WriteAllText(m_Classic + "X1", "R5=$R0005");
+            File.WriteAllText(m_Classic + "X2", "ab@R12");
             Assert.Equal("0|Station successful added", m_Core.Setup("AddStation?station=plc1&type=classic&datadir=" + m_Classic));
 
             m_Xx7 = m_Core.Dir + "plc7" + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(m_Xx7);
             File.WriteAllBytes(m_Xx7 + "DB0001", S7DataBlock(1, 0, 42, 0x81, 10, 3, (byte)'a', (byte)'b', (byte)'c', 0, 0, 0, 0, 0, 0, 0));
+            File.WriteAllBytes(m_Xx7 + "DB0002", S7DataBlock(3, 0, 9));
             File.WriteAllBytes(m_Xx7 + "I0001", new byte[] { 0x5A });
             Assert.Equal("0|Station successful added", m_Core.Setup("AddStation?station=plc7&type=xx7&datadir=" + m_Xx7));
         }
@@ -73,6 +75,7 @@ namespace Tests
             Assert.Equal("123", m_Core.Get("/plc1/cgi-bin/readVal.exe?PDP,,R5,D"));
             Assert.Equal("Pcd3.MSim V1.0    RUN", m_Core.Get("/plc1/cgi-bin/readVal.exe?PDP,,STATUS,A"));
             Assert.Equal("42", m_Core.Get("/plc7/cgi-bin/readVal.exe?PDP,,DB1.DBW0,d"));
+            Assert.Equal("DB not loaded", m_Core.Get("/plc7/cgi-bin/readVal.exe?PDP,,DB2.DBW0,d"));
             Assert.Equal("Offset out of range", m_Core.Get("/plc1/cgi-bin/readVal.exe?PDP,,F16,B"));
             Assert.Equal("404", m_Core.Get("/plc9/cgi-bin/readVal.exe?PDP,,R5,D"));
         }
@@ -85,13 +88,18 @@ namespace Tests
 
             Assert.Equal("1", m_Core.Get("/plc7/cgi-bin/writeVal.exe?PDP,,DB1.DBX2.1,b=1"));
             Assert.Equal(0x83, File.ReadAllBytes(m_Xx7 + "DB0001")[36 + 2]);
+
+            Assert.Equal("abc", m_Core.Get("/plc1/cgi-bin/writeVal.exe?PDP,,X1,A=abc"));
+            Assert.Equal("abc", m_Core.Get("/plc1/cgi-bin/readVal.exe?PDP,,X1,A"));
+            File.Delete(m_Classic + "F0001");
+            Assert.StartsWith("Could not find file", m_Core.Get("/plc1/cgi-bin/writeVal.exe?PDP,,F1,B=1"));
         }
 
         [Fact]
         public void GetValues_AnswersEachTagJoinedByAmpersands()
         {
-            Assert.Equal("0010&11;-22&R5=$R0005&R5=123",
-                m_Core.Get("/plc1/cgi-bin/getValues.exe?PDP,,F0/4,B&PDP,,DB3.0/2,D&PDP,,X1,A&PDP,,X1,I"));
+            Assert.Equal("0010&11;-22&R5=$R0005&R5=123&ab",
+                m_Core.Get("/plc1/cgi-bin/getValues.exe?PDP,,F0/4,B&PDP,,DB3.0/2,D&PDP,,X1,A&PDP,,X1,I&PDP,,X2,I"));
             Assert.Equal("1&abc&90&Pcd3.MSim V1.0    RUN",
                 m_Core.Get("/plc7/cgi-bin/getValues.exe?PDP,,DB1.DBX2.0,b&PDP,,DB1.DBB3,n&PDP,,IB0,d&PDP,,STATUS,s"));
         }

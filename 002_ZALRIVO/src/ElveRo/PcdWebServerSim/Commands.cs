@@ -71,7 +71,7 @@ namespace ElveRo.PcdWebServerSim
 		///////////////////////////////////////////////////////////
 		public override void Create(string iQuery)
 		{
-			string iQuerySplit = System.Uri.UnescapeDataString(iQuery);
+			string iQuerySplit = iQuery;
             string[] split = iQuerySplit.Split(new char[] { '&' });
 
 			foreach (string queryPart in split)
@@ -84,7 +84,7 @@ namespace ElveRo.PcdWebServerSim
                         ThrowResponseException("PDP {0} without value", queryPart);
                     }
 
-                    PDPParameter<T, V> pdpParameter = new PDPParameter<T, V>(queryParameter[0], queryParameter[1]);
+                    PDPParameter<T, V> pdpParameter = new PDPParameter<T, V>(System.Uri.UnescapeDataString(queryParameter[0]), System.Uri.UnescapeDataString(queryParameter[1]));
                     m_PDPParameters.Add(pdpParameter);
                 }
                 catch

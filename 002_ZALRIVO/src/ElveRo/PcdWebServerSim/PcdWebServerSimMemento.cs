@@ -122,7 +122,7 @@ namespace ElveRo.PcdWebServerSim
       if (xStationsList != null)
       {
         m_StationContainer.Clear();
-        foreach (XmlElement xStation in xStationsList.ChildNodes)
+        foreach (XmlNode xStation in xStationsList.ChildNodes)
         {
           if (xStation.Name == "pcd")
           {
@@ -175,7 +175,7 @@ namespace ElveRo.PcdWebServerSim
             m_DefaltDataDir += Path.DirectorySeparatorChar;
           }
           //direclty save in configuration
-          m_Configuration.SetSettings(m_Component, this);
+          m_Configuration?.SetSettings(m_Component, this);
         }
       }
     }
@@ -190,7 +190,7 @@ namespace ElveRo.PcdWebServerSim
         m_StationContainer.Add(xStationXML.Name, xStationXML);
 
         //direclty save in configuration
-        m_Configuration.SetSettings(m_Component, this);
+        m_Configuration?.SetSettings(m_Component, this);
       }
     }
 
@@ -200,7 +200,7 @@ namespace ElveRo.PcdWebServerSim
       {
         m_StationContainer.Remove(iStationName);
         //direclty save in configuration
-        m_Configuration.SetSettings(m_Component, this);
+        m_Configuration?.SetSettings(m_Component, this);
       }
     }
 
@@ -210,7 +210,7 @@ namespace ElveRo.PcdWebServerSim
       {
         m_StationContainer.Clear();
         //direclty save in configuration
-        m_Configuration.SetSettings(m_Component, this);
+        m_Configuration?.SetSettings(m_Component, this);
       }
     }
 
@@ -236,7 +236,7 @@ namespace ElveRo.PcdWebServerSim
           xStationXML.DataDir = iDir;
 
           //direclty save in configuration
-          m_Configuration.SetSettings(m_Component, this);
+          m_Configuration?.SetSettings(m_Component, this);
           xOK = true;
         }
       }

@@ -93,6 +93,10 @@ namespace ElveRo.PcdWebServerSim
             m_Active = iActive;
             m_StationName = iStationName;
             m_DataDir = iDataDir;
+            if (string.Empty == m_DataDir)
+            {
+                m_DataDir = Directory.GetCurrentDirectory();
+            }
 
             //adapt data dir if needed
             if (string.Empty != m_DataDir && m_DataDir[m_DataDir.Length - 1] != Path.DirectorySeparatorChar)

@@ -53,7 +53,7 @@ namespace ElveRo.PcdWebServerSim.classic
             PlainBinaryClassic pbcI;
             foreach (string stationFileName in stationFileNames)
             {
-                fileInfo = new FileInfo(iDirectory + stationFileName);
+                fileInfo = new FileInfo(Path.Combine(iDirectory, stationFileName));
                 if (fileInfo.Exists)
                 {
                     pbcI = new PlainBinaryClassic(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
@@ -69,7 +69,7 @@ namespace ElveRo.PcdWebServerSim.classic
             stationFileNames = new string[] { "R00001" ,"TC0001"};
             foreach (string stationFileName in stationFileNames)
             {
-                fileInfo = new FileInfo(iDirectory + stationFileName);
+                fileInfo = new FileInfo(Path.Combine(iDirectory, stationFileName));
                 if (fileInfo.Exists)
                 {
                     pdwcR = new PlainBinaryDWordClassic(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
@@ -118,7 +118,10 @@ namespace ElveRo.PcdWebServerSim.classic
                 throw new EResponseException("Memory range invalid");
             }
             m_MemoryBase.SetBytes(0, buffer);
-            m_MemoryBase.SetByte((uint)buffer.Length, 0);
+            if (buffer.Length < m_MemoryBase.Length)
+            {
+                m_MemoryBase.SetByte((uint)buffer.Length, 0);
+            }
         }
     }
 }

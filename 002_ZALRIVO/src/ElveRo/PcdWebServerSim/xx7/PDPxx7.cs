@@ -245,7 +245,7 @@ namespace ElveRo.PcdWebServerSim.xx7
 
             // now check the rest, DB part has offset & size
             // check "DB" part
-            if (DBParts[1].IndexOf("DB") != 0)
+            if (DBParts[1].IndexOf("DB") != 0 || DBParts[1].Length < 3)
                 throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));
 
             switch (DBParts[1][2])
@@ -358,6 +358,8 @@ namespace ElveRo.PcdWebServerSim.xx7
                         break;
                     case 'X':
                         pos++;
+                        if (pos >= p.Length)
+                            throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));
                         e = p[pos];
                         if (e < '0' || e > '9')
                             throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));

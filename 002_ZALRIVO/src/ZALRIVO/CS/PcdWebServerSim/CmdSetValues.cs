@@ -17,29 +17,23 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
         public override void Create(string iQuery)
         {
-            string lQuery = Uri.UnescapeDataString(iQuery);
+            string lQuery = iQuery;
 
             char[] lDelimiters = { '&' };
             string[] lPDPParameters = lQuery.Split(lDelimiters);
 
             foreach (string lPDPParameter in lPDPParameters)
             {
-                try
+                char[] lInnerDelimiters = { '=' };
+                string[] lParameters = lPDPParameter.Split(lInnerDelimiters);
+                if (lParameters.Length != 2)
                 {
-                    char[] lInnerDelimiters = { '=' };
-                    string[] lParameters = lPDPParameter.Split(lInnerDelimiters);
-                    if (lParameters.Length != 2)
-                    {
-                        ThrowResponseException("PDP {0} without value", lPDPParameter);
-                    }
-
-                    PDPParameter<T, V> lParameter = new PDPParameter<T, V>(lParameters[0], lParameters[1]);
-
-                    m_PDPParameters.Add(lParameter);
+                    ThrowResponseException("PDP {0} without value", Uri.UnescapeDataString(lPDPParameter));
                 }
-                catch
-                { // do nothing
-                }
+
+                PDPParameter<T, V> lParameter = new PDPParameter<T, V>(Uri.UnescapeDataString(lParameters[0]), Uri.UnescapeDataString(lParameters[1]));
+
+                m_PDPParameters.Add(lParameter);
             }
         }
 

@@ -38,7 +38,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
             int doy, ddow, weekNumber, W, YearStart, YearEnd, DaysInYear;
             int[] vdmin = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
             doy = day + vdmin[month - 1];
-            if (IsLeapYear(year) && (month == 2))
+            if (IsLeapYear(year) && (month > 2))
                 ++doy;
             YearStart = (year - 1) % 100;
             YearEnd = (year - 1) - YearStart;
@@ -50,7 +50,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
             {
                 stdJahr = year - 1;
                 if ((yearStartDayOfWeekIndex == 5) ||
-                    ((yearStartDayOfWeekIndex == 6) && (yearStartDayOfWeekIndex > 4)))
+                    ((yearStartDayOfWeekIndex == 6) && IsLeapYear(year - 1)))
                     weekNumber = 53;
                 else
                     weekNumber = 52;
@@ -97,7 +97,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
             int doy, ddow, weekNumber, W, YearStart, YearEnd;
             int[] vdmin = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
             doy = day + vdmin[month - 1];
-            if (IsLeapYear(year) && (month == 2))
+            if (IsLeapYear(year) && (month > 2))
                 ++doy;
             YearStart = (year - 1) % 100;
             YearEnd = (year - 1) - YearStart;

@@ -51,8 +51,10 @@ namespace ZALRIVO.CS.PcdWebServerSim
         {
           fs = new FileStream(m_FullFileName, FileMode.Open, iFileAccess);
         }
-        catch
-        { }
+        catch (Exception e)
+        {
+          throw new EResponseException(e.Message, e);
+        }
         return fs;
       }
       protected void ReadMemory(int iOffset, int iCount)
@@ -91,7 +93,12 @@ namespace ZALRIVO.CS.PcdWebServerSim
       }
       public void UnLoad()
       {
-        Save();
+        try
+        {
+          Save();
+        }
+        catch (EResponseException)
+        { } // each change was saved when it was made: a file gone since then leaves nothing unsaved
       }
 
     #endregion methods

@@ -117,7 +117,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
          {
             m_StationContainer.Clear ();
 
-            foreach (XmlElement station in stationlist.ChildNodes)
+            foreach (XmlNode station in stationlist.ChildNodes)
             {
                if (station.Name == "pcd")
                {
@@ -172,7 +172,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
                   m_DefaltDataDir = m_DefaltDataDir + Path.DirectorySeparatorChar;
                }
 
-               m_Configuration.SetSettings (m_Component, this);
+               m_Configuration?.SetSettings (m_Component, this);
             }
          }
       }
@@ -196,7 +196,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
             StationXML stationXML = new StationXML (iStationName, iDataDir, iActive, iType);
             m_StationContainer.Add (stationXML.Name, stationXML);
 
-            m_Configuration.SetSettings (m_Component, this);
+            m_Configuration?.SetSettings (m_Component, this);
          }
       }
 
@@ -206,7 +206,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
          lock (m_SynchObj)
          {
             m_StationContainer.Remove (iStationName);
-            m_Configuration.SetSettings (m_Component, this);
+            m_Configuration?.SetSettings (m_Component, this);
          }
       }
 
@@ -215,7 +215,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
          lock (m_SynchObj)
          {
             m_StationContainer.Clear ();
-            m_Configuration.SetSettings (m_Component, this);
+            m_Configuration?.SetSettings (m_Component, this);
          }
       }
 
@@ -242,7 +242,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
             {
                 info.Active = iActive;
                 info.DataDir = iDir;
-                m_Configuration.SetSettings(m_Component, this);
+                m_Configuration?.SetSettings(m_Component, this);
                 res = true;
             }
          }

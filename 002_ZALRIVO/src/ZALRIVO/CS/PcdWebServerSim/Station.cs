@@ -63,6 +63,8 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
       m_StationName = iStationName;
       m_DataDir = iDataDir;
+      if (string.Empty == m_DataDir)
+        m_DataDir = Directory.GetCurrentDirectory();
 
       if (string.Empty != m_DataDir) // if puste to current dir ...
       {

@@ -13,7 +13,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
         public override PdpValueClassic GetValue(PdpClassic pdp)
         {
             byte[] bytes = m_MemoryBase.GetBytes(0, (UInt32)m_MemoryBase.Length);
-            string textValue = System.Text.Encoding.Default.GetString(bytes, 0, bytes.Length);
+            string textValue = System.Text.Encoding.Default.GetString(bytes, 0, bytes.Length).TrimEnd('\0');
             return new PdpValueClassic(pdp, textValue);
         }
 
@@ -25,6 +25,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
            {
                throw new EResponseException("Memory range invalid");
            }
+           Array.Resize(ref bytes, m_MemoryBase.Length); // the rest of the old text is cleared
            m_MemoryBase.SetBytes(0, bytes);
        }
     }

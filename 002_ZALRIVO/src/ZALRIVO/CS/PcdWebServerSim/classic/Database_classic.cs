@@ -55,7 +55,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 String[] names = new String[] {"IO0001"};
                 foreach (String name in names)
                 {
-                    FileInfo fileInfo = new FileInfo(iDirectory + name);
+                    FileInfo fileInfo = new FileInfo(Path.Combine(iDirectory, name));
                     if (fileInfo.Exists)
                     {
                         PlainBinaryClassic memory = new PlainBinaryClassic(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
@@ -73,7 +73,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 String[] names = new String[] { "F0001"};
                 foreach (String name in names)
                 {
-                    FileInfo fileInfo = new FileInfo(iDirectory + name);
+                    FileInfo fileInfo = new FileInfo(Path.Combine(iDirectory, name));
                     if (fileInfo.Exists)
                     {
                         PlainBinaryClassic memory = new PlainBinaryClassic(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
@@ -92,7 +92,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 String[] names = new String[] { "R00001"};
                 foreach (String name in names)
                 {
-                    FileInfo fileInfo = new FileInfo(iDirectory + name);
+                    FileInfo fileInfo = new FileInfo(Path.Combine(iDirectory, name));
                     if (fileInfo.Exists)
                     {
                         PlainBinaryDWordClassic memory = new PlainBinaryDWordClassic(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
@@ -110,7 +110,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 String[] names = new String[] { "TC0001" };
                 foreach (String name in names)
                 {
-                    FileInfo fileInfo = new FileInfo(iDirectory + name);
+                    FileInfo fileInfo = new FileInfo(Path.Combine(iDirectory, name));
                     if (fileInfo.Exists)
                     {
                         PlainBinaryDWordClassic memory = new PlainBinaryDWordClassic(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);

@@ -277,7 +277,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 case ETextTagMedia.Counter:
                 case ETextTagMedia.Register:
                 case ETextTagMedia.Timer:
-                    if (m_FieldWith == 0 && m_DecimalPlaces == 0)
+                    if (m_FieldWith == 0 && m_DecimalPlaces == 0 && EFormatBase.Decimal == m_FormatBase)
                     {
                         return ValueToDefault(iTagValue.RawValue);
                     }

@@ -215,17 +215,19 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
           m_Area = EArea.Counters;
           break;
       }
+      string[] parts = iAddress.Split(new char[] { '/' });
+      if (parts.Length > 2)
+        throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));
       try
       {
-        String tmp = iAddress.Substring(1);
+        String tmp = parts[0].Substring(1);
         m_Offset = UInt32.Parse(tmp);
+        m_NrOfElements = (2 == parts.Length) ? UInt32.Parse(parts[1]) : 1;
       }
       catch
       {
         throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));
       }
-
-      m_NrOfElements = 1;
     }
     protected virtual void ParseTextAddress(string iAddress)
     {
@@ -404,7 +406,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
           {
             ParseTextAddress(area);
           }
-          else if (Char.IsDigit(area[1]))
+          else if (area.Length > 1 && Char.IsDigit(area[1]))
           {
             throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_NOT_SUPPORTED));
           }

@@ -122,7 +122,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
           i++;
         }
 
-        result = ms * 1000; // Return us as uint
+        result = checked(ms * 1000); // Return us as uint
       }
       catch (Exception ex)
       {
@@ -134,7 +134,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
     protected string TimeToString(object iValue)
     {
       uint val = (uint)iValue;
-      uint ms = val / 1000;
+      uint ms = val / 1000000; // us to s
       uint h = ms / 3600;
       ms -= 3600 * h;
       uint ma = ms / 60;
@@ -212,7 +212,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
       }
       try
       {
-        result = (uint)Int32.Parse(parts[0] + parts[1]);
+        result = (uint)Int32.Parse(parts[0] + (parts.Length > 1 ? parts[1] : "0"));
       }
       catch (Exception ex)
       {

@@ -509,8 +509,9 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                     State = EDataImportState.Failed;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                m_Station.StationContext.Log(LogMessageType.Warning, string.Format("Failed to import data (error={0})", ex));
                 State = EDataImportState.Failed;
             }
         }

@@ -267,18 +267,21 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                   else if ("@I" == s.Substring(idx,2))
                   {
                       m_Media = ETextTagMedia.Inputs8;
+                      m_Count = 8;
                       m_ElementNr = UInt32.Parse(s.Substring(idx + 2, 4));
                       idx += 6;
                   }
                   else if ("@O" == s.Substring(idx,2))
                   {
                       m_Media = ETextTagMedia.Outputs8;
+                      m_Count = 8;
                       m_ElementNr = UInt32.Parse(s.Substring(idx + 2, 4));
                       idx += 6;
                   }
                   else if ("@F" == s.Substring(idx,2))
                   {
                       m_Media = ETextTagMedia.Flags8;
+                      m_Count = 8;
                       m_ElementNr = UInt32.Parse(s.Substring(idx + 2, 4));
                       idx += 6;
                   }
@@ -313,6 +316,11 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                   result = false;
                 }
                 iParserContext.RdIndex = idx;
+              }
+              else
+              {
+                iParserContext.Failed("unknown text tag");
+                result = false;
               }
             }
             catch

@@ -42,7 +42,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
 
             foreach (string lBinaryFileName in lBinaryFileNames)
             {
-                FileInfo fileInfo = new FileInfo(iDirectory + lBinaryFileName);
+                FileInfo fileInfo = new FileInfo(Path.Combine(iDirectory, lBinaryFileName));
 
                 if (fileInfo.Exists)
                 {

@@ -37,7 +37,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
             }
 
             var lValidator = new DBFileValidator(m_FileHeader, m_FileName);
-            bool lResult = !lValidator.IsValid();
+            bool lResult = lValidator.IsValid();
             return lResult;
         }
 
@@ -73,6 +73,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
 
             if (m_FileHeader.IsValid())
             {
+                lResult = true;
                 // check if filename and number are the same
                 // FileName can be 'DB' or ZERO + 'DB' before
                 string lNumber = m_FileName.Substring(m_FileName.Length - 4);

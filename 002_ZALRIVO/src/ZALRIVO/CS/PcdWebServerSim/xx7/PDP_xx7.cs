@@ -209,7 +209,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
         val=UInt32.Parse( fields[2] );
         if ( 100<val )
         {
-          if ( ( 1989>val ) || ( 2089<val ) )
+          if ( ( 1990>val ) || ( 2089<val ) )
           {
             throw new EResponseException( "year out of range: {0}",iText );
           }
@@ -648,7 +648,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
       }
       // address part 1: DataBlockSize + DataBlockOffset
       string dbAddress=fields[1];
-      if ( dbAddress.IndexOf( "DB" )!=0 )
+      if ( dbAddress.IndexOf( "DB" )!=0 || 3>dbAddress.Length )
       {
         throw new EResponseException( GetErrorText( EPDPParserErrors.TAG_SYNTAX_ERROR ) );
       }
@@ -750,6 +750,10 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
           break;
         case 'X':
           tPos++;
+          if ( tPos>=addr.Length )
+          {
+            throw new EResponseException( GetErrorText( EPDPParserErrors.TAG_SYNTAX_ERROR ) );
+          }
           c=addr[tPos];
           if ( ( '0'>c ) || ( '9'<c ) )
           {
