@@ -8,7 +8,7 @@ namespace ElveRo.PcdWebServerSim.classic
 {
   public interface IOutputFormat
   {
-    UInt32    FieldWith       { get; }
+    UInt32    FieldWidth      { get; }
     UInt32    DecimalPlaces   { get; }
     EFormatBase FormatBase      { get; }
     EFillUpWith   FillUpWith      { get; }

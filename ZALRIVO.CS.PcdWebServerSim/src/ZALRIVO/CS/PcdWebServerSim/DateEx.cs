@@ -36,8 +36,8 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
             int d, yearStartDayOfWeekIndex, stdJahr = 0;
             int doy, ddow, weekNumber, W, YearStart, YearEnd, DaysInYear;
-            int[] vdmin = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
-            doy = day + vdmin[month - 1];
+            int[] daysBeforeMonth = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
+            doy = day + daysBeforeMonth[month - 1];
             if (IsLeapYear(year) && (month > 2))
                 ++doy;
             YearStart = (year - 1) % 100;
@@ -95,8 +95,8 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
             int yearStartDayOfWeekIndex;
             int doy, ddow, weekNumber, W, YearStart, YearEnd;
-            int[] vdmin = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
-            doy = day + vdmin[month - 1];
+            int[] daysBeforeMonth = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
+            doy = day + daysBeforeMonth[month - 1];
             if (IsLeapYear(year) && (month > 2))
                 ++doy;
             YearStart = (year - 1) % 100;

@@ -11,7 +11,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic {
         Zeros,
     }
     public interface IOutputFormat {
-        uint FieldWith { get; }
+        uint FieldWidth { get; }
         uint DecimalPlaces { get; }
         EFormatBase FormatBase { get; }
         EFillUpWith FillUpWith { get; }

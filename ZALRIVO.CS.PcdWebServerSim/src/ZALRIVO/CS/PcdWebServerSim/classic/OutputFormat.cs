@@ -8,7 +8,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
     /// </summary>
     public class OutputFormat : ICloneable, IOutputFormat
     {
-        private UInt32 m_FieldWith;
+        private UInt32 m_FieldWidth;
         private UInt32 m_DecimalPlaces;
         private EFormatBase m_FormatBase;
         private EFillUpWith m_FillUpWith;
@@ -23,23 +23,23 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
         /// <summary>
         /// создает обект для вывода значений регистров и таймеров 
         /// </summary>
-        /// <param name="iFieldWith"></param>
+        /// <param name="iFieldWidth"></param>
         /// <param name="iFormat"></param>
         /// <param name="iFillUpWith"></param>
-        public OutputFormat(UInt32 iFieldWith, EFormatBase iFormat, EFillUpWith iFillUpWith) :
-            this(iFieldWith, 0, iFormat, iFillUpWith)
+        public OutputFormat(UInt32 iFieldWidth, EFormatBase iFormat, EFillUpWith iFillUpWith) :
+            this(iFieldWidth, 0, iFormat, iFillUpWith)
         {
         }
 
         /// <summary>
         /// создает объект формата для вывода чисел с плавующей точкой 
         /// </summary>
-        /// <param name="iFieldWith"></param>
+        /// <param name="iFieldWidth"></param>
         /// <param name="iDecimalPlaces"></param>
         /// <param name="iFillUpWith"></param>
-        public OutputFormat(UInt32 iFieldWith, UInt32 iDecimalPlaces, EFormatBase iFormat, EFillUpWith iFillUpWith)
+        public OutputFormat(UInt32 iFieldWidth, UInt32 iDecimalPlaces, EFormatBase iFormat, EFillUpWith iFillUpWith)
         {
-            m_FieldWith = iFieldWith;
+            m_FieldWidth = iFieldWidth;
             m_DecimalPlaces = iDecimalPlaces;
             m_FormatBase = iFormat;
             m_FillUpWith = iFillUpWith;
@@ -51,16 +51,16 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
         /// <param name="iOutputFormat"></param>
         public OutputFormat(OutputFormat iOutputFormat)
         {
-            m_FieldWith = iOutputFormat.m_FieldWith;
+            m_FieldWidth = iOutputFormat.m_FieldWidth;
             m_DecimalPlaces = iOutputFormat.m_DecimalPlaces;
             m_FormatBase = iOutputFormat.m_FormatBase;
             m_FillUpWith = iOutputFormat.m_FillUpWith;
         }
 
         /// <value>Ширина поля в символах</value>
-        public UInt32 FieldWith
+        public UInt32 FieldWidth
         {
-            get { return m_FieldWith; }
+            get { return m_FieldWidth; }
         }
 
         /// <value>Количество децимальных позиций</value>
@@ -97,19 +97,19 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
         protected string FillUp(string iValueString)
         {
             string lResultValueString = iValueString;
-            if (iValueString.Length < m_FieldWith)
+            if (iValueString.Length < m_FieldWidth)
             {
                 if (m_FillUpWith == EFillUpWith.Spaces || iValueString.Length == 0 || iValueString[0] != '-')
                 {
                     string lFillUpString;
-                    int lFillUppCharCount = (int)(m_FieldWith - iValueString.Length);
+                    int lFillUpCharCount = (int)(m_FieldWidth - iValueString.Length);
                     if (m_FillUpWith == EFillUpWith.Spaces)
                     {
-                        lFillUpString = new string(' ', lFillUppCharCount);
+                        lFillUpString = new string(' ', lFillUpCharCount);
                     }
                     else
                     {
-                        lFillUpString = new string('0', lFillUppCharCount);
+                        lFillUpString = new string('0', lFillUpCharCount);
                     }
                     lResultValueString = lFillUpString + iValueString;
                 }
@@ -117,8 +117,8 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 {
                     //знак '-' отдельно
                     string lFillUpString; 
-                    int lFillUppCharCount = (int)(m_FieldWith - iValueString.Length);
-                    lFillUpString = new string('0', lFillUppCharCount);
+                    int lFillUpCharCount = (int)(m_FieldWidth - iValueString.Length);
+                    lFillUpString = new string('0', lFillUpCharCount);
                     lResultValueString = iValueString[0] + lFillUpString + iValueString.Substring(1,iValueString.Length-1);
                 }
                 
@@ -277,7 +277,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 case ETextTagMedia.Counter:
                 case ETextTagMedia.Register:
                 case ETextTagMedia.Timer:
-                    if (m_FieldWith == 0 && m_DecimalPlaces == 0 && EFormatBase.Decimal == m_FormatBase)
+                    if (m_FieldWidth == 0 && m_DecimalPlaces == 0 && EFormatBase.Decimal == m_FormatBase)
                     {
                         return ValueToDefault(iTagValue.RawValue);
                     }
@@ -334,7 +334,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
             try
             {
                 string lFlStr = lText.Substring(lIndex, 2);
-                m_FieldWith = uint.Parse(lFlStr);
+                m_FieldWidth = uint.Parse(lFlStr);
                 lIndex += 2;
             }
             catch (Exception)
@@ -343,10 +343,10 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                 return false;
             }
 
-            char InvalidTag = lText[lIndex];
+            char lFormatChar = lText[lIndex];
             lIndex++;
 
-            if ('.' == InvalidTag)
+            if ('.' == lFormatChar)
             {
                 try
                 {
@@ -360,10 +360,10 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
                     iParserContext.Failed("invalid decimal placed");
                     return false;
                 }
-                InvalidTag = lText[lIndex];
+                lFormatChar = lText[lIndex];
                 lIndex++;
             }
-            switch (InvalidTag)
+            switch (lFormatChar)
             {
                 case 'D':
                     m_FormatBase = EFormatBase.Decimal;

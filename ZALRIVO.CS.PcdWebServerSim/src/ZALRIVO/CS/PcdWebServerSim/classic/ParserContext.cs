@@ -350,15 +350,15 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
         /// <returns>включен - true, иначе false</returns>
         public bool BeginIncludeText(String iText)
         {
-            bool lIncludePossibl = IncludePossible;
+            bool lIncludePossible = IncludePossible;
             
-            if (lIncludePossibl)
+            if (lIncludePossible)
             {
                 m_CurrentIncludeLevel++;
                 m_IncludeLevelData[m_CurrentIncludeLevel] = new IncludeLevelData(iText);
             }
 
-            return lIncludePossibl;
+            return lIncludePossible;
         }
 
         /// <summary>

@@ -104,8 +104,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
 
     protected virtual void ParseDBAddress(string iAddress)
     {
-      string s = iAddress;
-      string[] parts = s.Split(new char[] { '.' });
+      string[] parts = iAddress.Split(new char[] { '.' });
       if (parts.Length < 2)
         throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));
       string part1 = parts[0];
@@ -153,8 +152,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
 
     protected virtual void ParseIOFAddress(string iAddress)
     {
-      string s = iAddress;
-      string[] parts = s.Split(new char[] { '/' });
+      string[] parts = iAddress.Split(new char[] { '/' });
       if (parts.Length == 0 || parts.Length > 2)
         throw new EResponseException(GetErrorText(EPDPParserErrors.TAG_SYNTAX_ERROR));
 

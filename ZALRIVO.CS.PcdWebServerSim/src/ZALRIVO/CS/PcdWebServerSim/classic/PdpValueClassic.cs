@@ -134,14 +134,14 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
     protected string TimeToString(object iValue)
     {
       uint val = (uint)iValue;
-      uint ms = val / 1000000; // us to s
-      uint h = ms / 3600;
-      ms -= 3600 * h;
-      uint ma = ms / 60;
-      uint s = ms - ma * 60;
+      uint sec = val / 1000000; // us to s
+      uint h = sec / 3600;
+      sec -= 3600 * h;
+      uint m = sec / 60;
+      uint s = sec - m * 60;
       string result = "";
       if (0 != h) result = h + "h";
-      if (0 != h || 0 != ma) result += ma + "m";
+      if (0 != h || 0 != m) result += m + "m";
       result += s + "s";
 
       return result;
@@ -150,8 +150,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
     protected uint ParseInterpretedTime(string iText)
     {
       uint intTime = 0;
-      string s = iText;
-      string[] parts = s.Split(':');
+      string[] parts = iText.Split(':');
       if (2 != parts.Length || 2 != parts[0].Length || 2 != parts[1].Length)
       {
         string se = "invalid T format: {0}";
@@ -202,9 +201,8 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
 
     protected uint ParseDecimal_WithComma(string iText)
     {
-      string s = iText;
       uint result;
-      string[] parts = s.Split(new char[] { '.', ',' });
+      string[] parts = iText.Split(new char[] { '.', ',' });
       if (parts.Length > 2 || parts.Length == 0)
       {
         string se = "invalid Decimal_WithComma format: {0}";

@@ -177,13 +177,13 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
         /// </returns>
         protected bool ReadRegisters()
         {
-            bool lError = false;
+            bool lMoreThan4KRegisters = false;
 
             // Для устройств, имеющих меньше 4K регистров второй вызов закончится ошибкой
             try
             {
                 m_SBMasterConnection.PcdRdRTC('R', 4096, 1);
-                lError = true;
+                lMoreThan4KRegisters = true;
             }
             catch
             {
@@ -191,7 +191,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
 
             Int32 lRegCnt = 4096;
 
-            if (lError)
+            if (lMoreThan4KRegisters)
             {
                 lRegCnt = 16384;
             }

@@ -331,7 +331,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
             return result;
           }
         #endregion methods
-        #region interface ITextToken
+        #region interface ITextTag
           public bool Parse(IParserContext iParserContext)
           {
             bool result = false;
@@ -345,6 +345,6 @@ namespace ZALRIVO.CS.PcdWebServerSim.classic
             }
             return result;
           }
-      #endregion interface ITextToken
+      #endregion interface ITextTag
     }
 }
