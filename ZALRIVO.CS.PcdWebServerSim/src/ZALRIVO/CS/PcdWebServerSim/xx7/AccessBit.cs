@@ -14,7 +14,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
       {
          try
          {
-            return new PdpValueXx7 (pdp, (object) GetBitNumberValue (pdp.Offset, pdp.BitNumber));
+            return new PdpValueXx7 (pdp, GetBitNumberValue (pdp.Offset, pdp.BitNumber));
          }
          catch (IndexOutOfRangeException)
          {
@@ -37,20 +37,20 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
       {
          try
          {
-            int prommByte = m_MemoryBase.GetByte (pdp.Offset);
+            int memoryByte = m_MemoryBase.GetByte (pdp.Offset);
             uint bitValue = ((uint) value.Value);
             int bitOffset = (int) pdp.BitNumber;
 
             if (1 == bitValue)
             {
-               prommByte = prommByte | (1 << bitOffset);
+               memoryByte = memoryByte | (1 << bitOffset);
             }
             else
             {
-               prommByte = prommByte & ~(1 << bitOffset);
+               memoryByte = memoryByte & ~(1 << bitOffset);
             }
 
-            m_MemoryBase.SetByte (pdp.Offset, (byte) prommByte);
+            m_MemoryBase.SetByte (pdp.Offset, (byte) memoryByte);
          }
          catch (IndexOutOfRangeException)
          {
@@ -71,13 +71,13 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
 
       private UInt32 GetBitNumberValue (uint iOffset, uint iBitNumber)
       {
-         byte prommByte = m_MemoryBase.GetByte (iOffset);
+         byte memoryByte = m_MemoryBase.GetByte (iOffset);
          int bitNumber = (int) iBitNumber;
-         // get a signed int from primm byte
-         int prommBit = prommByte & (1 << bitNumber);
+         // get a signed int from memory byte
+         int memoryBit = memoryByte & (1 << bitNumber);
          UInt32 ret = 0;
 
-         if (0 < prommBit)
+         if (0 < memoryBit)
          {
             ret = 1;
          }

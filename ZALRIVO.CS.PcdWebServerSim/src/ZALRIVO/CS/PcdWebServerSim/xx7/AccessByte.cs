@@ -15,7 +15,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
          try
          {
             UInt32 value = m_MemoryBase.GetByte (pdp.Offset);
-            return new PdpValueXx7 (pdp, (object) value);
+            return new PdpValueXx7 (pdp, value);
          }
          catch (IndexOutOfRangeException)
          {

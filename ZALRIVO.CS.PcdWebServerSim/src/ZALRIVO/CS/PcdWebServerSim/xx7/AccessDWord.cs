@@ -20,7 +20,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
 
             value = SwapDW (value);
 
-            return new PdpValueXx7 (pdp, (object) value);
+            return new PdpValueXx7 (pdp, value);
          }
          catch (IndexOutOfRangeException)
          {

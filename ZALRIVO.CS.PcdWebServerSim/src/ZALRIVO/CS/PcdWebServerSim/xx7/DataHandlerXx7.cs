@@ -9,17 +9,17 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
 
         public DataHandlerXx7(IMemoryBase<PdpXx7, PdpValueXx7> iMemoryBase) : base(iMemoryBase)
         {
-            bool lByteOrder = iMemoryBase.LittleEndian;
+            bool lLittleEndian = iMemoryBase.LittleEndian;
 
-            m_SizeAccessers.Add(PdpXx7.ESize.BIT, new AccessBit(iMemoryBase, lByteOrder));
-            m_SizeAccessers.Add(PdpXx7.ESize.BYTE, new AccessByte(iMemoryBase, lByteOrder));
-            m_SizeAccessers.Add(PdpXx7.ESize.WORD, new AccessWord(iMemoryBase, lByteOrder));
-            m_SizeAccessers.Add(PdpXx7.ESize.DWORD, new AccessDWord(iMemoryBase, lByteOrder));
+            m_SizeAccessers.Add(PdpXx7.ESize.BIT, new AccessBit(iMemoryBase, lLittleEndian));
+            m_SizeAccessers.Add(PdpXx7.ESize.BYTE, new AccessByte(iMemoryBase, lLittleEndian));
+            m_SizeAccessers.Add(PdpXx7.ESize.WORD, new AccessWord(iMemoryBase, lLittleEndian));
+            m_SizeAccessers.Add(PdpXx7.ESize.DWORD, new AccessDWord(iMemoryBase, lLittleEndian));
 
-            m_FormatAccessers.Add(PdpXx7.EFormat.S7String, new AccessS7String(iMemoryBase, lByteOrder));
-            m_FormatAccessers.Add(PdpXx7.EFormat.SzString, new AccessSzString(iMemoryBase, lByteOrder));
-            m_FormatAccessers.Add(PdpXx7.EFormat.Time_DT, new AccessDateTime(iMemoryBase, lByteOrder));
-            m_FormatAccessers.Add(PdpXx7.EFormat.Date_DT, new AccessDateTime(iMemoryBase, lByteOrder));
+            m_FormatAccessers.Add(PdpXx7.EFormat.S7String, new AccessS7String(iMemoryBase, lLittleEndian));
+            m_FormatAccessers.Add(PdpXx7.EFormat.SzString, new AccessSzString(iMemoryBase, lLittleEndian));
+            m_FormatAccessers.Add(PdpXx7.EFormat.Time_DT, new AccessDateTime(iMemoryBase, lLittleEndian));
+            m_FormatAccessers.Add(PdpXx7.EFormat.Date_DT, new AccessDateTime(iMemoryBase, lLittleEndian));
         }
 
         protected override AccessBase<PdpXx7, PdpValueXx7> GetAccesser(PdpXx7 iPDP)

@@ -46,12 +46,12 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
 
                 if (fileInfo.Exists)
                 {
-                    PlainBinaryXx7 newDb = new PlainBinaryXx7(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
+                    PlainBinaryXx7 newMemory = new PlainBinaryXx7(fileInfo.Name, fileInfo.FullName, cLittleEndian, this);
 
-                    if (newDb.IsValid())
+                    if (newMemory.IsValid())
                     {
-                        newDb.Load();
-                        AddMemoryBase(fileInfo.Name, newDb);
+                        newMemory.Load();
+                        AddMemoryBase(fileInfo.Name, newMemory);
                     }
                 }
             }

@@ -172,9 +172,9 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
       {
         throw new EResponseException( "Byte2BCD, value out of range: {0}",iByte );
       }
-      Byte dec=(Byte)( ( iByte/10 )<<4 );
-      dec|=(Byte)( iByte%10 );
-      return dec;
+      Byte bcd=(Byte)( ( iByte/10 )<<4 );
+      bcd|=(Byte)( iByte%10 );
+      return bcd;
     }
     protected Byte ConvertBCD2Byte(Byte iBCD)
     {
@@ -185,8 +185,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
     protected Byte[] ParseDate_DT(string iText)
     {
       Byte[] ret=new Byte[3];
-      string text=iText;
-      string[] fields=text.Split( '.' );
+      string[] fields=iText.Split( '.' );
       if ( 3!=fields.Length )
       {
         throw new EResponseException( "invalid D format: {0}",iText );
@@ -250,8 +249,7 @@ namespace ZALRIVO.CS.PcdWebServerSim.xx7
     protected byte[] ParseTime_DT(string iText)
     {
       Byte[] ret=new Byte[4];
-      string text=iText;
-      string[] fields=text.Split( ':' );
+      string[] fields=iText.Split( ':' );
       if ( 3!=fields.Length )
       {
         throw new EResponseException( "invalid T format: {0}",iText );
