@@ -17,7 +17,7 @@ namespace ElveRo.PcdWebServerSim
     private IComponent m_Component = null;
     private object m_SynchObj = new object();
     private Dictionary<string, StationXML> m_StationContainer = new Dictionary<string, StationXML>();
-    private string m_DefaltDataDir = "C:\\WebPages\\";
+    private string m_DefaultDataDir = "C:\\WebPages\\";
     #endregion
 
     #region Konstruktion/Desktruktion
@@ -52,7 +52,7 @@ namespace ElveRo.PcdWebServerSim
       XmlElement xDefaultDir = doc.CreateElement("defaultdir");
       xRoot.AppendChild(xDefaultDir);
       XmlAttribute xAttr = doc.CreateAttribute("path");
-      xAttr.Value = m_DefaltDataDir;
+      xAttr.Value = m_DefaultDataDir;
       xDefaultDir.Attributes.Append(xAttr);
 
       XmlElement xStationsList = doc.CreateElement("stationlist");
@@ -109,10 +109,10 @@ namespace ElveRo.PcdWebServerSim
         XmlElement xDefaultDir = xRoot.SelectSingleNode("defaultdir") as XmlElement;
         if (xDefaultDir != null)
         {
-          m_DefaltDataDir = xDefaultDir.GetAttribute("path");
-          if (m_DefaltDataDir.Length > 0 && m_DefaltDataDir[m_DefaltDataDir.Length-1] != Path.DirectorySeparatorChar)
+          m_DefaultDataDir = xDefaultDir.GetAttribute("path");
+          if (m_DefaultDataDir.Length > 0 && m_DefaultDataDir[m_DefaultDataDir.Length-1] != Path.DirectorySeparatorChar)
           {
-            m_DefaltDataDir += Path.DirectorySeparatorChar;
+            m_DefaultDataDir += Path.DirectorySeparatorChar;
           }
         }
       }
@@ -163,16 +163,16 @@ namespace ElveRo.PcdWebServerSim
     {
       get
       {
-        return m_DefaltDataDir;
+        return m_DefaultDataDir;
       }
       set
       {
-        if (value != m_DefaltDataDir)
+        if (value != m_DefaultDataDir)
         {
-          m_DefaltDataDir = value;
-          if (m_DefaltDataDir.Length > 0 && m_DefaltDataDir[m_DefaltDataDir.Length - 1] != Path.DirectorySeparatorChar)
+          m_DefaultDataDir = value;
+          if (m_DefaultDataDir.Length > 0 && m_DefaultDataDir[m_DefaultDataDir.Length - 1] != Path.DirectorySeparatorChar)
           {
-            m_DefaltDataDir += Path.DirectorySeparatorChar;
+            m_DefaultDataDir += Path.DirectorySeparatorChar;
           }
           //direclty save in configuration
           m_Configuration?.SetSettings(m_Component, this);

@@ -11,7 +11,7 @@ namespace ElveRo.PcdWebServerSim
 {
     public class StationManager : IWebContentProvider, IWebConfigContentProvider, IStationContext
     {
-        private const int cWebContentProvider = 4; //higher than web config
+        private const int cWebContentPriority = 4; //higher than web config
 
         private IStationList m_StationList;
         private PcdWebServerSimMemento m_Settings;
@@ -139,7 +139,7 @@ namespace ElveRo.PcdWebServerSim
         /// <value> The web content priority. </value>
         public int WebContentPriority
         {
-            get { return cWebContentProvider; }
+            get { return cWebContentPriority; }
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
         public override string Execute(Station iStation)
         {
-            StationWithDatabase<T,V> ws = (StationWithDatabase<T,V>)iStation;
+            StationWithDatabase<T,V> lStation = (StationWithDatabase<T,V>)iStation;
             bool firstOk = true;
             StringBuilder result = new StringBuilder();
             foreach (T pdp in pdpList)
@@ -56,7 +56,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
                 {
                     firstOk = false;
                 }
-                V pdpv = ws.Database.ReadPDP(pdp);
+                V pdpv = lStation.Database.ReadPDP(pdp);
 
                 result.Append(pdpv);
             }

@@ -17,10 +17,8 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
         public override void Create(string iQuery)
         {
-            string lQuery = iQuery;
-
             char[] lDelimiters = { '&' };
-            string[] lPDPParameters = lQuery.Split(lDelimiters);
+            string[] lPDPParameters = iQuery.Split(lDelimiters);
 
             foreach (string lPDPParameter in lPDPParameters)
             {

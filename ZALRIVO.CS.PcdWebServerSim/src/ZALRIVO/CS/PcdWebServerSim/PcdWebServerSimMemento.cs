@@ -37,7 +37,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
          root.AppendChild (dir);
 
          XmlAttribute att = doc.CreateAttribute ("path");
-         att.Value = m_DefaltDataDir;
+         att.Value = m_DefaultDataDir;
          dir.Attributes.Append (att);
 
 
@@ -99,14 +99,14 @@ namespace ZALRIVO.CS.PcdWebServerSim
          XmlElement dir = (root.SelectSingleNode ("defaultdir") as XmlElement);
          if (dir != null)
          {
-            m_DefaltDataDir = dir.GetAttribute ("path");
+            m_DefaultDataDir = dir.GetAttribute ("path");
 
             if (
-               (m_DefaltDataDir.Length > 0) &&
-               (m_DefaltDataDir[m_DefaltDataDir.Length - 1] != Path.DirectorySeparatorChar)
+               (m_DefaultDataDir.Length > 0) &&
+               (m_DefaultDataDir[m_DefaultDataDir.Length - 1] != Path.DirectorySeparatorChar)
                )
             {
-               m_DefaltDataDir = m_DefaltDataDir + Path.DirectorySeparatorChar;
+               m_DefaultDataDir = m_DefaultDataDir + Path.DirectorySeparatorChar;
             }
          }
 
@@ -157,19 +157,19 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
       public string DefaultDir
       {
-         get { return m_DefaltDataDir; }
+         get { return m_DefaultDataDir; }
          set
          {
-            if (value != m_DefaltDataDir)
+            if (value != m_DefaultDataDir)
             {
-               m_DefaltDataDir = value;
+               m_DefaultDataDir = value;
 
                if (
-                  (m_DefaltDataDir.Length > 0) &&
-                  (m_DefaltDataDir[m_DefaltDataDir.Length - 1] != Path.DirectorySeparatorChar)
+                  (m_DefaultDataDir.Length > 0) &&
+                  (m_DefaultDataDir[m_DefaultDataDir.Length - 1] != Path.DirectorySeparatorChar)
                   )
                {
-                  m_DefaltDataDir = m_DefaltDataDir + Path.DirectorySeparatorChar;
+                  m_DefaultDataDir = m_DefaultDataDir + Path.DirectorySeparatorChar;
                }
 
                m_Configuration?.SetSettings (m_Component, this);
@@ -287,7 +287,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
       private object m_SynchObj = new object ();
 
-      private string m_DefaltDataDir = "C:\\WebPages\\";
+      private string m_DefaultDataDir = "C:\\WebPages\\";
    }
 
 } // end of namespace

@@ -25,7 +25,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
             {
                 switch (m_Type)
                 {
-                    case "XX7":
+                    case xx7.StationXx7.StationType:
                         {
                             string lDir = m_DataDir;
                             if (string.Empty == lDir)
@@ -39,7 +39,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
                             lResult = "0|Station successful added";
                         }
                         break;
-                    case "CLASSIC":
+                    case classic.StationClassic.StationType:
                         {
                             string lDir = m_DataDir;
                             if (string.Empty == lDir)

@@ -39,13 +39,13 @@ namespace ZALRIVO.CS.PcdWebServerSim
         public SetupCommandFactory()
             : base()
         {
-            AddCommand("AddStation", typeof(SetupCmdAddStation));
-            AddCommand("RemoveStation", typeof(SetupCmdRemoveStation));
-            AddCommand("GetStations", typeof(SetupCmdGetStations));
+            AddCommand(SetupCmdAddStation.Name, typeof(SetupCmdAddStation));
+            AddCommand(SetupCmdRemoveStation.Name, typeof(SetupCmdRemoveStation));
+            AddCommand(SetupCmdGetStations.Name, typeof(SetupCmdGetStations));
             AddCommand(SetupCmdSetStationState.Name, typeof(SetupCmdSetStationState));
 
-            AddCommand("ImportData", typeof(SetupCmdImportData));
-            AddCommand("RemoveAllStations", typeof(SetupCmdRemoveAllStations));
+            AddCommand(SetupCmdImportData.Name, typeof(SetupCmdImportData));
+            AddCommand(SetupCmdRemoveAllStations.Name, typeof(SetupCmdRemoveAllStations));
         }
     }
 }

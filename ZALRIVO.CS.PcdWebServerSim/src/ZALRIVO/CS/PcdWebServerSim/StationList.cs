@@ -58,10 +58,10 @@ namespace ZALRIVO.CS.PcdWebServerSim
                 {
                     switch (station.Type)
                     {
-                        case "XX7":
+                        case StationXx7.StationType:
                             AddStation(new StationXx7(this.m_StationContext, station.Name, station.DataDir, station.Active), false);
                             break;
-                        case "CLASSIC":
+                        case StationClassic.StationType:
                             AddStation(new StationClassic(this.m_StationContext, station.Name, station.DataDir, station.Active), false);
                             break;
                         default:

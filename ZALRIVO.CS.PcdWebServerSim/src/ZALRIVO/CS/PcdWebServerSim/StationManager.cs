@@ -10,7 +10,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
 {
     public class StationManager : IWebContentProvider, IWebConfigContentProvider, IStationContext
     {
-        private const int cWebContentProvider = 4;
+        private const int cWebContentPriority = 4;
         private IStationList m_StationList = null;
         private PcdWebServerSimMemento m_Settings = null;
         private ILoader m_Loader = null;
@@ -120,7 +120,7 @@ namespace ZALRIVO.CS.PcdWebServerSim
 
         public int WebContentPriority
         {
-            get { return cWebContentProvider; }
+            get { return cWebContentPriority; }
         }
 
         public void HandleWebRequest(IHttpRequest request)
